@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Android.Views;
 using Android.Graphics;
 using System;
+using beldato;
 using beldato.Objects;
 
 namespace Beldato

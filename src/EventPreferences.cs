@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Webkit;
 using beldato.Objects;
 using Newtonsoft.Json;
 using System;

@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Webkit;
 using Beldato;
 using beldato.Data;
 using beldato.Helpers;

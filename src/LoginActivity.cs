@@ -1,16 +1,11 @@
 using System;
 using Android.App;
-using Android.Content.PM;
 using Android.OS;
-using Android.Util;
-using Android.Text.Method;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
-using Android.Text;
 using Android.Content;
 using Beldato;
-using Android.Provider;
 using Android.Support.V7.App;
 using beldato.Data;
 using Android.Support.V4.View;
