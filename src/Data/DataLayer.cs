@@ -12,6 +12,9 @@ namespace beldato.Data
 {
     public class DataLayer
     {
+        //Adressen på vores webserver, kan sættes med SERVICE_URL
+        static string ServiceUrl => Environment.GetEnvironmentVariable("SERVICE_URL") ?? "https://service.gigcalendar.example/";
+
         //Dette er metoden der sender et HTTP-webrequest
         //Hvis eventsTableAltered er 'true' - Og events tabellen er opdateret, så hentes JSON for events
         //Hvis eventsTableAltered er 'false' - Og events tabellen ikke er opdateret, så henter vi ikke JSON
@@ -31,7 +34,7 @@ namespace beldato.Data
         //Tjekker hvis vi har forbindelse til server
         public static bool IsOnline()
         {
-            string url = "https://service.gigcalendar.example/MobileEventsHandler.ashx";
+            string url = ServiceUrl + "MobileEventsHandler.ashx";
             string Json = "";
 
             try
@@ -73,7 +76,7 @@ namespace beldato.Data
             }
 
             //Her laver vi vores webrequest inkl. vores GUID som valideringskode og vores urlPrefix
-            string url = "https://service.gigcalendar.example/MobileEventsHandler.ashx?guid=YOUR_API_GUID" + urlPrefix;
+            string url = ServiceUrl + "MobileEventsHandler.ashx?guid=YOUR_API_GUID" + urlPrefix;
             string Json = "";
 
             //HACK: need to force TLS1.3, trust the pitfall comment: https://msdn.microsoft.com/en-us/library/system.net.ssl(v=vs.110).aspx
@@ -202,7 +205,7 @@ namespace beldato.Data
         private static string ReturnJsonFromHttpWebRequestParticipated(bool isLoggedIn, string user, string password, bool saveParticipated, long eventId, string desc, bool hasParticipated, int pageSize, int year, int skip, int take, bool doPaging, bool removeParticipated, bool getHasParticipatedDesc)
         {
             //Her kalder vi vores webserver
-            string url = "https://service.gigcalendar.example/ParticipatedEventHandler.ashx?";
+            string url = ServiceUrl + "ParticipatedEventHandler.ashx?";
 
             string secretPassword = CryptoSecretPassword();
 
