@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.Net;
@@ -10,6 +11,7 @@ using Beldato;
 using beldato.Data;
 using beldato.Helpers;
 using beldato.Objects;
+using beldato.Preferences;
 using Newtonsoft.Json;
 
 namespace beldato
@@ -20,6 +22,8 @@ namespace beldato
         RealmObjectStorage realmObjectStorage;
         NetworkStatusBroadcastReceiver networkStatusBroadcastReceiver;
         ListView listEvents;
+        EditText searchField;
+        CheckBox instantSearch;
         List<MobileEvents> events;
 
         protected override void OnCreate(Bundle savedInstanceState)
@@ -27,6 +31,26 @@ namespace beldato
             base.OnCreate(savedInstanceState);
             SetContentView(Resource.Layout.Main);
             listEvents = FindViewById<ListView>(Resource.Id.listEvents);
+            searchField = FindViewById<EditText>(Resource.Id.searchField);
+            instantSearch = FindViewById<CheckBox>(Resource.Id.instantSearch);
+
+            // Søg med knappen, eller mens der skrives når øjeblikkelig søgning er slået til
+            FindViewById<Button>(Resource.Id.searchBtn).Click += (sender, e) => Search();
+            instantSearch.Checked = new InstantSearchPreferences().InstantSearch;
+            instantSearch.CheckedChange += (sender, e) =>
+            {
+                InstantSearchPreferences instantSearchPreferences = new InstantSearchPreferences
+                {
+                    InstantSearch = instantSearch.Checked
+                };
+            };
+            searchField.TextChanged += (sender, e) =>
+            {
+                if (instantSearch.Checked)
+                {
+                    Search();
+                }
+            };
 
             realmObjectStorage = new RealmObjectStorage();
             if (!realmObjectStorage.InitializeRealm())
@@ -75,6 +99,27 @@ namespace beldato
         void ShowEvents(List<MobileEvents> list)
         {
             listEvents.Adapter = new EventAdapter(this, list);
+        }
+
+        // Ét ord søger på én værdi, flere på de to første; tekst med andet end ASCII søges uden normalisering
+        void Search()
+        {
+            string searchValue = searchField.Text.Trim().ToLower();
+            if (searchValue == "")
+            {
+                ShowEvents(events);
+                return;
+            }
+            string[] values = searchValue.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            bool ascii = searchValue.All(c => c < 128);
+            if (values.Length == 1)
+            {
+                ShowEvents(ascii ? SearchHelper.SearchByNormalizationOneValue(events, values[0]) : SearchHelper.SearchWithoutNormalizationOneValue(events, values[0]));
+            }
+            else
+            {
+                ShowEvents(ascii ? SearchHelper.SearchByNormalizationTwoValues(events, values[0], values[1]) : SearchHelper.SearchWithoutNormalizationTwoValues(events, values[0], values[1]));
+            }
         }
 
         public void RefreshByParticipated(string json, string hasParticipatedYear)

@@ -32,6 +32,9 @@ namespace beldato
 			public const int participated_btn = 2131034131;
 			public const int participated_cancel_btn = 2131034132;
 			public const int participated_response_text = 2131034133;
+			public const int searchField = 2131034134;
+			public const int searchBtn = 2131034135;
+			public const int instantSearch = 2131034136;
 		}
 
 		public partial class Layout

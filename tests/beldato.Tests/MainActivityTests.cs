@@ -38,5 +38,48 @@ namespace beldato.Tests
             Device.SetNetwork(true);
             Assert.Equal(new long[] { 4 }, Rows(main));
         }
+
+        static void Type(Activity main, string text) => Device.Run(() => main.FindViewById<EditText>(Resource.Id.searchField).Text = text);
+
+        [Fact]
+        public void SearchFiltersTheList()
+        {
+            StartService("[" + Event(1, Now.AddDays(3), "Train, Århus") + "," + Event(2, Now.AddDays(4), "Vega, København") + "," + Event(3, Now.AddDays(5), "Posten, Odense") + "]");
+            var main = Device.Start(typeof(MainActivity));
+            var search = main.FindViewById<Button>(Resource.Id.searchBtn);
+
+            Type(main, "  ARHUS ");
+            Assert.Equal(new long[] { 1, 2, 3 }, Rows(main));
+            Device.Run(() => search.PerformClick());
+            Assert.Equal(new long[] { 1 }, Rows(main));
+
+            Type(main, "odense  vega");
+            Device.Run(() => search.PerformClick());
+            Assert.Equal(new long[] { 2, 3 }, Rows(main));
+
+            Type(main, "københavn");
+            Device.Run(() => search.PerformClick());
+            Assert.Equal(new long[] { 2 }, Rows(main));
+
+            Type(main, " ");
+            Device.Run(() => search.PerformClick());
+            Assert.Equal(new long[] { 1, 2, 3 }, Rows(main));
+        }
+
+        [Fact]
+        public void InstantSearchFiltersWhileTypingAndIsKept()
+        {
+            StartService("[" + Event(1, Now.AddDays(3), "Train, Århus") + "," + Event(2, Now.AddDays(4), "Posten, Odense") + "]");
+            var main = Device.Start(typeof(MainActivity));
+            Device.Run(() => main.FindViewById<CheckBox>(Resource.Id.instantSearch).PerformClick());
+            Type(main, "odense");
+            Assert.Equal(new long[] { 2 }, Rows(main));
+
+            Device.Back();
+            main = Device.Start(typeof(MainActivity));
+            Assert.True(main.FindViewById<CheckBox>(Resource.Id.instantSearch).Checked);
+            Type(main, "arhus");
+            Assert.Equal(new long[] { 1 }, Rows(main));
+        }
     }
 }
