@@ -9,6 +9,7 @@ using Android.Support.V7.App;
 using Android.Widget;
 using Beldato;
 using beldato.Data;
+using beldato.Fragments;
 using beldato.Helpers;
 using beldato.Objects;
 using beldato.Preferences;
@@ -63,6 +64,31 @@ namespace beldato
             networkStatusBroadcastReceiver = new NetworkStatusBroadcastReceiver();
             networkStatusBroadcastReceiver.ConnectionStatusChanged += (sender, e) => LoadEvents();
             RegisterReceiver(networkStatusBroadcastReceiver, new IntentFilter(ConnectivityManager.ConnectivityAction));
+
+            FindViewById<Button>(Resource.Id.loginBtn).Click += (sender, e) => ShowFragment(new LoginFragment(), new Bundle());
+            FindViewById<Button>(Resource.Id.participatedYearBtn).Click += (sender, e) => ShowFragment(new ChooseYearParticipatedFragment(), new Bundle());
+            FindViewById<Button>(Resource.Id.mapBtn).Click += (sender, e) =>
+            {
+                List<string> geoDates = new GeoDatePreferences().GeoDates ?? new List<string>();
+                Bundle args = new Bundle();
+                args.PutStringArray("DateTimeArray", geoDates.ToArray());
+                args.PutString("Position", JsonConvert.SerializeObject(null));
+                ShowFragment(new GeographicOverviewFragment(), args);
+            };
+            // Et event markeres som deltaget når brugeren er logget ind, ellers logges der ind først
+            listEvents.ItemClick += (sender, e) =>
+            {
+                Bundle args = new Bundle();
+                args.PutString("EventId", e.Id.ToString());
+                if (new UserPasswordEncryptedPreferences().UserPasswordEncrypted != null)
+                {
+                    ShowFragment(new ParticipatedFragment(), args);
+                }
+                else
+                {
+                    ShowFragment(new LoginFragment(), args);
+                }
+            };
         }
 
         protected override void OnDestroy()
@@ -122,8 +148,26 @@ namespace beldato
             }
         }
 
+        void ShowFragment(Android.Support.V4.App.DialogFragment fragment, Bundle args)
+        {
+            fragment.Arguments = args;
+            fragment.Show(SupportFragmentManager, "Frag");
+        }
+
+        // Viser årets deltagede events og gemmer deres datoer til kortet
         public void RefreshByParticipated(string json, string hasParticipatedYear)
         {
+            List<MobileEvents> participatedEvents = JsonConvert.DeserializeObject<List<MobileEvents>>(json);
+            ShowEvents(participatedEvents);
+            GeoDatePreferences geoDatePreferences = new GeoDatePreferences();
+            if (hasParticipatedYear == "true")
+            {
+                geoDatePreferences.GeoDates = participatedEvents.Select(s => s.DateTime.DateTime.AddHours(FromUtcToLocalHours.ReturnCentralEuropeLocalHours()).ToString("dd-MM-yyyy")).ToList();
+            }
+            else if (hasParticipatedYear == "false")
+            {
+                geoDatePreferences.Clear();
+            }
         }
     }
 }

@@ -35,6 +35,9 @@ namespace beldato
 			public const int searchField = 2131034134;
 			public const int searchBtn = 2131034135;
 			public const int instantSearch = 2131034136;
+			public const int loginBtn = 2131034137;
+			public const int participatedYearBtn = 2131034138;
+			public const int mapBtn = 2131034139;
 		}
 
 		public partial class Layout
