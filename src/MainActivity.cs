@@ -38,13 +38,7 @@ namespace beldato
             // Søg med knappen, eller mens der skrives når øjeblikkelig søgning er slået til
             FindViewById<Button>(Resource.Id.searchBtn).Click += (sender, e) => Search();
             instantSearch.Checked = new InstantSearchPreferences().InstantSearch;
-            instantSearch.CheckedChange += (sender, e) =>
-            {
-                InstantSearchPreferences instantSearchPreferences = new InstantSearchPreferences
-                {
-                    InstantSearch = instantSearch.Checked
-                };
-            };
+            instantSearch.CheckedChange += (sender, e) => new InstantSearchPreferences().InstantSearch = instantSearch.Checked;
             searchField.TextChanged += (sender, e) =>
             {
                 if (instantSearch.Checked)
@@ -164,7 +158,7 @@ namespace beldato
             {
                 geoDatePreferences.GeoDates = participatedEvents.Select(s => s.DateTime.DateTime.AddHours(FromUtcToLocalHours.ReturnCentralEuropeLocalHours()).ToString("dd-MM-yyyy")).ToList();
             }
-            else if (hasParticipatedYear == "false")
+            else
             {
                 geoDatePreferences.Clear();
             }
