@@ -76,7 +76,6 @@ namespace Android.Graphics
         public int Argb;
         public static Color White => new Color { Argb = unchecked((int)0xFFFFFFFF) };
         public static Color ParseColor(string color) => new Color { Argb = unchecked((int)(0xFF000000 | Convert.ToUInt32(color.TrimStart('#'), 16))) };
-        public override string ToString() => "#" + Argb.ToString("X8");
     }
 }
 
@@ -275,7 +274,6 @@ namespace Android.App
     {
         public string Label { get; set; }
         public bool MainLauncher { get; set; }
-        public string Theme { get; set; }
     }
 
     public class Application
