@@ -85,9 +85,13 @@ namespace EventService
             }
             if (query["GetEvents"] == "true")
             {
+                if (query["compress"] != "true")
+                {
+                    return File.ReadAllBytes(EventsFile);
+                }
                 var zipped = new MemoryStream();
                 Compression.GZip(zipped, File.ReadAllText(EventsFile));
-                return query["compress"] == "true" ? zipped.ToArray() : File.ReadAllBytes(EventsFile);
+                return zipped.ToArray();
             }
             return new byte[0];
         }
