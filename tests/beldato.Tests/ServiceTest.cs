@@ -11,11 +11,11 @@ namespace beldato.Tests
         protected readonly string ServiceFolder = Path.Combine(Path.GetTempPath(), "beldato-service-" + Guid.NewGuid());
         EventService.EventService service;
 
-        protected void StartService(string eventsJson, string usersJson = "{ \"anne\": \"rock\" }")
+        protected void StartService(string eventsJson)
         {
             Directory.CreateDirectory(ServiceFolder);
             File.WriteAllText(Path.Combine(ServiceFolder, "events.json"), eventsJson);
-            File.WriteAllText(Path.Combine(ServiceFolder, "users.json"), usersJson);
+            File.WriteAllText(Path.Combine(ServiceFolder, "users.json"), "{ \"anne\": \"rock\" }");
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
