@@ -85,7 +85,16 @@ namespace beldato
                 {
                     return GetData(userPasswordEncryptedDTO.User, userPasswordEncryptedDTO.Password, int.Parse(selectedYear));
                 });
-                await task;
+                try
+                {
+                    await task;
+                }
+                catch (Exception)
+                {
+                    SetDialog(false);
+                    Toast.MakeText(Context, "Der opstod en netværksfejl,\n tjek din internet forbindelse.", ToastLength.Short).Show();
+                    return;
+                }
                 meDTOList = task.Result;
                 Toast.MakeText(Context, "Du har deltaget/deltager i " + meDTOList.Count.ToString() + " events på det valgte år.", ToastLength.Short).Show();
                 if (meDTOList.Any())

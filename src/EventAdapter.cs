@@ -88,10 +88,10 @@ namespace Beldato
                 // The stored DateTime is treated as UTC and shifted by a fixed hour offset, then
                 // shown as day-month-year with 24-hour time, e.g. 18:00 UTC plus 2 hours shows
                 // 20:00:00.
-                eventDate.Text = (metalEvent.DateTime.DateTime.AddHours(beldato.Helpers.FromUtcToLocalHours.ReturnCentralEuropeLocalHours())).ToString("dd-MM-yyyy HH:mm:ss");
+                eventDate.Text = (metalEvent.DateTime.DateTime.AddHours(beldato.Helpers.FromUtcToLocalHours.ReturnCentralEuropeLocalHours(metalEvent.DateTime))).ToString("dd-MM-yyyy HH:mm:ss");
                 // The weekday uses the same shifted time, so a late UTC event can fall on the next
                 // day here.
-                eventDay.Text = "(" + beldato.Helpers.DayNameFromDateTime.GetDayNameFromDateTime(metalEvent.DateTime.DateTime.AddHours(beldato.Helpers.FromUtcToLocalHours.ReturnCentralEuropeLocalHours())) + ")";
+                eventDay.Text = "(" + beldato.Helpers.DayNameFromDateTime.GetDayNameFromDateTime(metalEvent.DateTime.DateTime.AddHours(beldato.Helpers.FromUtcToLocalHours.ReturnCentralEuropeLocalHours(metalEvent.DateTime))) + ")";
                 eventPlaceText.Text = metalEvent.Place;
                 eventPriceText.Text = metalEvent.Price;
                 // An empty status shows nothing; any other value is wrapped in parentheses.

@@ -91,21 +91,30 @@ namespace beldato
             base.OnDestroy();
         }
 
-        // Online hentes events når events tabellen er ændret eller ingen er gemt; offline vises de gemte
+        // Online hentes events når events tabellen er ændret eller ingen er gemt; offline, eller når
+        // serveren ikke svarer, vises de gemte
         void LoadEvents()
         {
             if (ConnectivityLogic.IsOnline())
             {
-                EventsTableAlteredPreferences eventsTableAlteredPreferences = new EventsTableAlteredPreferences();
-                DateTime eventsTableAltered = DataLayer.EventsTableAltered();
-                if (eventsTableAlteredPreferences.EventsTableAltered != eventsTableAltered || realmObjectStorage.CountEvents() == 0)
+                try
                 {
-                    realmObjectStorage.RemoveAllEvents();
-                    foreach (MobileEventsDTO meDTO in DataLayer.GetEvents())
+                    EventsTableAlteredPreferences eventsTableAlteredPreferences = new EventsTableAlteredPreferences();
+                    DateTime eventsTableAltered = DataLayer.EventsTableAltered();
+                    if (eventsTableAlteredPreferences.EventsTableAltered != eventsTableAltered || realmObjectStorage.CountEvents() == 0)
                     {
-                        realmObjectStorage.SaveEvent(meDTO);
+                        List<MobileEventsDTO> meDTOList = DataLayer.GetEvents();
+                        realmObjectStorage.RemoveAllEvents();
+                        foreach (MobileEventsDTO meDTO in meDTOList)
+                        {
+                            realmObjectStorage.SaveEvent(meDTO);
+                        }
+                        eventsTableAlteredPreferences.EventsTableAltered = eventsTableAltered;
                     }
-                    eventsTableAlteredPreferences.EventsTableAltered = eventsTableAltered;
+                }
+                catch (Exception)
+                {
+                    ConnectivityLogic.ShowWarning(this);
                 }
             }
             else
@@ -156,7 +165,7 @@ namespace beldato
             GeoDatePreferences geoDatePreferences = new GeoDatePreferences();
             if (hasParticipatedYear == "true")
             {
-                geoDatePreferences.GeoDates = participatedEvents.Select(s => s.DateTime.DateTime.AddHours(FromUtcToLocalHours.ReturnCentralEuropeLocalHours()).ToString("dd-MM-yyyy")).ToList();
+                geoDatePreferences.GeoDates = participatedEvents.Select(s => s.DateTime.DateTime.AddHours(FromUtcToLocalHours.ReturnCentralEuropeLocalHours(s.DateTime)).ToString("dd-MM-yyyy")).ToList();
             }
             else
             {

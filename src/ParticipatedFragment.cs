@@ -57,18 +57,25 @@ namespace beldato
                 UserPasswordEncryptedDTO userPasswordEncryptedDTO = JsonConvert.DeserializeObject<UserPasswordEncryptedDTO>(userPasswordEncryptedPreferences.UserPasswordEncrypted);
                 string tmpUser = AESCryptoHelper.Decrypt(userPasswordEncryptedDTO.User, DataLayer.CryptoSecretPassword());
                 string tmpPassword = AESCryptoHelper.Decrypt(userPasswordEncryptedDTO.Password, DataLayer.CryptoSecretPassword());
-                if (DataLayer.HasParticipated(tmpUser, tmpPassword, long.Parse(Id)))
+                try
                 {
-                    txtDescriptionParticipated.Text = DataLayer.GetHasParticipatedDescription(tmpUser, tmpPassword, long.Parse(Id));
-                    txtDescriptionParticipated.Enabled = false;
-                    participatedButton.Enabled = false;
-                    tv.Text = "Eventet er allerede markeret som deltager.";
+                    if (DataLayer.HasParticipated(tmpUser, tmpPassword, long.Parse(Id)))
+                    {
+                        txtDescriptionParticipated.Text = DataLayer.GetHasParticipatedDescription(tmpUser, tmpPassword, long.Parse(Id));
+                        txtDescriptionParticipated.Enabled = false;
+                        participatedButton.Enabled = false;
+                        tv.Text = "Eventet er allerede markeret som deltager.";
+                    }
+                }
+                catch (Exception)
+                {
+                    Toast.MakeText(Context, "Der opstod en netværksfejl,\n tjek din internet forbindelse.", ToastLength.Short).Show();
                 }
             }
             return view;
         }
 
-        public void DoCreate(object sender, EventArgs e)
+        public async void DoCreate(object sender, EventArgs e)
         {
             if (!beldato.Helpers.ConnectivityLogic.IsOnline())
             {
@@ -86,6 +93,11 @@ namespace beldato
                 {
                     return DataLayer.SaveParticipated(tmpUser, tmpPassword, long.Parse(Id), txtDescriptionParticipated.Text);
                 });
+                if (!await chechDataTask)
+                {
+                    Toast.MakeText(Context, "Der opstod en fejl...", ToastLength.Short).Show();
+                    return;
+                }
 
                 Toast.MakeText(Context, "Eventet er markeret som deltager.", ToastLength.Long).Show();
                 Button participatedButton = view.FindViewById<Button>(Resource.Id.participated_btn);

@@ -244,11 +244,12 @@ namespace beldato.Data
                 return "";
             }
 
+            //Ved fejl svares "failed" kun til kald der sammenligner med "success", andre får fejlen
             try
             {
                 return ServerRequest(url);
             }
-            catch (Exception)
+            catch (Exception) when (isLoggedIn || saveParticipated || removeParticipated)
             {
                 return "failed";
             }

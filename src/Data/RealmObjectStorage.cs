@@ -51,31 +51,30 @@ namespace beldato.Data
             meDTOList = CleanStatus(meDTOList);
             meDTOList = meDTOList.OrderBy(o => o.DateTime).ToList();
 
-            // The list is rewritten on a background task while the caller already holds it; the
-            // cleaned data is persisted asynchronously, not before return.
-            Task.Factory.StartNew(() => {
-                InsertNewData(meDTOList);
-            });
+            // The cleaned data is persisted on this thread, the realm's own, before return.
+            InsertNewData(meDTOList);
 
             return meDTOList;
         }
 
         private void InsertNewData(List<MobileEventsDTO> list)
         {
-            // All stored events are removed before the cleaned list is re-added, so events dropped
-            // as old are not stored again.
-            RemoveAllEvents();
-            foreach (var item in list) {
-                SaveEvent(item);
-            }
+            // The stored events that are not in the cleaned list, those dropped as old, are
+            // removed; the others are the list's own objects and stay stored.
+            realm.Write(() =>
+            {
+                foreach (var item in realm.All<MobileEventsDTO>().ToList().Where(w => !list.Any(a => a.Id == w.Id))) {
+                    realm.Remove(item);
+                }
+            });
         }
 
         List<MobileEventsDTO> RemoveOldEvents(List<MobileEventsDTO> meDTOList)
         {
             // Events more than two days past, measured in Central European local time, are
             // dropped; the list is only rebuilt when at least one such event exists.
-            if(meDTOList.Where(w => w.DateTime.DateTime.AddHours(Helpers.FromUtcToLocalHours.ReturnCentralEuropeLocalHours()) < DateTime.Now.AddDays(-2)).Count() > 0) {
-                meDTOList = meDTOList.Where(w => w.DateTime.DateTime.AddHours(Helpers.FromUtcToLocalHours.ReturnCentralEuropeLocalHours()) >= DateTime.Now.AddDays(-2)).ToList();
+            if(meDTOList.Where(w => w.DateTime.DateTime.AddHours(Helpers.FromUtcToLocalHours.ReturnCentralEuropeLocalHours(w.DateTime)) < DateTime.Now.AddDays(-2)).Count() > 0) {
+                meDTOList = meDTOList.Where(w => w.DateTime.DateTime.AddHours(Helpers.FromUtcToLocalHours.ReturnCentralEuropeLocalHours(w.DateTime)) >= DateTime.Now.AddDays(-2)).ToList();
             }
             return meDTOList;
         }
@@ -85,7 +84,7 @@ namespace beldato.Data
             foreach (var item in meDTOList) {
                 if(item.DateTimeEventInserted.HasValue && item.EventStatus != "")
                 {
-                    var time20DaysLater = item.DateTimeEventInserted.Value.DateTime.AddHours(Helpers.FromUtcToLocalHours.ReturnCentralEuropeLocalHours()).AddDays(20);
+                    var time20DaysLater = item.DateTimeEventInserted.Value.DateTime.AddHours(Helpers.FromUtcToLocalHours.ReturnCentralEuropeLocalHours(item.DateTimeEventInserted.Value)).AddDays(20);
 
                     // Statuses containing "Udsolgt" or "Aflyst" are kept; any other status is
                     // cleared once 20 days have passed since the event was inserted.

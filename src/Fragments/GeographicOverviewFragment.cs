@@ -103,7 +103,7 @@ namespace beldato.Fragments
                         try
                         {
                             position = await locator.GetPositionAsync(TimeSpan.FromSeconds(10));
-                            if (position != null && position.Longitude > 0 && position.Latitude > 0)
+                            if (position != null && (position.Longitude != 0 || position.Latitude != 0))
                             {
                                 pSuccess = true;
                             }
@@ -115,7 +115,7 @@ namespace beldato.Fragments
                     }
                     else
                     {
-                        if (position != null && position.Longitude > 0 && position.Latitude > 0)
+                        if (position != null && (position.Longitude != 0 || position.Latitude != 0))
                         {
                             pSuccess = true;
                         }

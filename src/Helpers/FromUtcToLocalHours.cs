@@ -1,13 +1,15 @@
+using System;
+
 namespace beldato.Helpers
 {
     public class FromUtcToLocalHours
     {
         /// <summary>
-        /// Fixed one-hour offset; no date or time zone is consulted.
+        /// Central European offset from UTC at the given time: one hour, two in summer time.
         /// </summary>
-        public static int ReturnCentralEuropeLocalHours()
+        public static int ReturnCentralEuropeLocalHours(DateTimeOffset dateTime)
         {
-            return 1;
+            return (int)TimeZoneInfo.FindSystemTimeZoneById("Europe/Copenhagen").GetUtcOffset(dateTime).TotalHours;
         }
     }
 }

@@ -1,5 +1,7 @@
 // Small working replacement for Realm: objects are kept per realm file, a JSON file under the
-// device's data folder, and written to it when a write commits. Only the calls the app makes.
+// device's data folder, and written to it when a write commits. As in Realm, an instance serves
+// only the thread that opened it, and a removed object can't be added again. Only the calls the
+// app makes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,6 +15,7 @@ namespace Realms
 {
     public class RealmObject
     {
+        internal bool Removed;
     }
 
     [AttributeUsage(AttributeTargets.Property)]
@@ -61,6 +64,7 @@ namespace Realms
     {
         readonly string path;
         readonly JObject file;
+        readonly Thread thread = Thread.CurrentThread;
         readonly Dictionary<Type, Dictionary<object, object>> tables = new Dictionary<Type, Dictionary<object, object>>();
 
         Realm(RealmConfiguration config)
@@ -73,7 +77,7 @@ namespace Realms
 
         public static void DeleteRealm(RealmConfiguration configuration) => File.Delete(configuration.DatabasePath);
 
-        public Transaction BeginWrite() => new Transaction(this);
+        public Transaction BeginWrite() => new Transaction(Check());
 
         public void Write(Action action)
         {
@@ -86,10 +90,14 @@ namespace Realms
 
         public void Add<T>(T obj, bool update = false) where T : RealmObject
         {
-            lock (this)
+            lock (Check())
             {
                 var table = Table(typeof(T));
                 object key = Key(obj);
+                if (obj.Removed)
+                {
+                    throw new RealmException("The object with primary key " + key + " has been removed");
+                }
                 if (!update && table.ContainsKey(key))
                 {
                     throw new RealmException("An object with primary key " + key + " already exists");
@@ -100,7 +108,7 @@ namespace Realms
 
         public T Find<T>(long? primaryKey) where T : RealmObject
         {
-            lock (this)
+            lock (Check())
             {
                 return Table(typeof(T)).TryGetValue(primaryKey, out var obj) ? (T)obj : null;
             }
@@ -108,7 +116,7 @@ namespace Realms
 
         public IQueryable<T> All<T>() where T : RealmObject
         {
-            lock (this)
+            lock (Check())
             {
                 return Table(typeof(T)).Values.Cast<T>().ToList().AsQueryable();
             }
@@ -116,10 +124,31 @@ namespace Realms
 
         public void RemoveAll<T>() where T : RealmObject
         {
-            lock (this)
+            lock (Check())
             {
-                Table(typeof(T)).Clear();
+                foreach (var obj in Table(typeof(T)).Values.ToList())
+                {
+                    Remove((RealmObject)obj);
+                }
             }
+        }
+
+        public void Remove(RealmObject obj)
+        {
+            lock (Check())
+            {
+                obj.Removed = true;
+                Table(obj.GetType()).Remove(Key(obj));
+            }
+        }
+
+        Realm Check()
+        {
+            if (Thread.CurrentThread != thread)
+            {
+                throw new RealmException("Realm accessed from incorrect thread");
+            }
+            return this;
         }
 
         Dictionary<object, object> Table(Type type)

@@ -44,6 +44,12 @@ namespace beldato.Tests
             Device.Back();
             Device.SetNetwork(true);
             Assert.Equal(new long[] { 4 }, Rows(main));
+
+            Device.Back();
+            Environment.SetEnvironmentVariable("SERVICE_URL", "http://127.0.0.1:1/");
+            main = Device.Start(typeof(MainActivity));
+            Assert.Equal(new long[] { 4 }, Rows(main));
+            Assert.IsType<AlertDialog>(Device.Dialogs.Single());
         }
 
         static void Type(Activity main, string text) => Device.Run(() => main.FindViewById<EditText>(Resource.Id.searchField).Text = text);
@@ -131,6 +137,12 @@ namespace beldato.Tests
             Assert.IsType<LoginFragment>(Device.Dialogs.Single());
             LogIn("anne", "rock");
             Assert.IsType<ParticipatedFragment>(Device.Dialogs.Single());
+            File.WriteAllText(Path.Combine(ServiceFolder, "users.json"), "{}");
+            Tap(Resource.Id.participated_btn);
+            Assert.Equal("Der opstod en fejl...", Device.Toasts.Last());
+            Assert.True(Top.FindViewById<Button>(Resource.Id.participated_btn).Enabled);
+
+            File.WriteAllText(Path.Combine(ServiceFolder, "users.json"), "{ \"anne\": \"rock\" }");
             Write(Resource.Id.participated_text, "Forreste række");
             Tap(Resource.Id.participated_btn);
             Assert.Equal("Eventet er markeret som deltager.", Device.Toasts.Last());
@@ -140,6 +152,11 @@ namespace beldato.Tests
             Assert.IsType<ParticipatedFragment>(Device.Dialogs.Single());
             Assert.Equal("Forreste række", Top.FindViewById<EditText>(Resource.Id.participated_text).Text);
             Assert.False(Top.FindViewById<Button>(Resource.Id.participated_btn).Enabled);
+
+            Device.Back();
+            Environment.SetEnvironmentVariable("SERVICE_URL", "http://127.0.0.1:1/");
+            TapRow(0);
+            Assert.Equal("Der opstod en netværksfejl,\n tjek din internet forbindelse.", Device.Toasts.Last());
         }
 
         [Fact]
@@ -163,6 +180,14 @@ namespace beldato.Tests
             Tap(Resource.Id.btnVaelg);
             Assert.Equal("Du har deltaget/deltager i 2 events på det valgte år.", Device.Toasts.Last());
             Assert.Empty(Device.Dialogs);
+            Assert.Equal(new long[] { 3, 1 }, Rows(main));
+            Assert.Equal(new[] { "10-02-" + year, "02-03-" + year }, new GeoDatePreferences().GeoDates);
+
+            Environment.SetEnvironmentVariable("SERVICE_URL", "http://127.0.0.1:1/");
+            Tap(Resource.Id.participatedYearBtn);
+            Tap(Resource.Id.btnVaelg);
+            Assert.Equal("Der opstod en netværksfejl,\n tjek din internet forbindelse.", Device.Toasts.Last());
+            Assert.IsType<ChooseYearParticipatedFragment>(Device.Dialogs.Single());
             Assert.Equal(new long[] { 3, 1 }, Rows(main));
             Assert.Equal(new[] { "10-02-" + year, "02-03-" + year }, new GeoDatePreferences().GeoDates);
         }

@@ -84,7 +84,7 @@ namespace beldato.Tests
             var events = new List<MobileEvents>
             {
                 new MobileEvents { Id = 1, DateTime = new DateTimeOffset(2026, 12, 19, 23, 30, 0, TimeSpan.Zero), Description = "Koncert", Place = "Vega", Price = "200 kr", EventStatus = "Udsolgt" },
-                new MobileEvents { Id = 2, DateTime = new DateTimeOffset(2026, 12, 14, 18, 0, 0, TimeSpan.Zero), Description = "Festival", Place = "Aarhus", Price = "", EventStatus = "" }
+                new MobileEvents { Id = 2, DateTime = new DateTimeOffset(2026, 7, 10, 22, 30, 0, TimeSpan.Zero), Description = "Festival", Place = "Aarhus", Price = "", EventStatus = "" }
             };
             var adapter = new EventAdapter(new Activity(), events);
 
@@ -95,8 +95,8 @@ namespace beldato.Tests
             Assert.Equal("(Udsolgt)", row.FindViewById<TextView>(Resource.Id.eventStatus).Text);
 
             row = adapter.GetView(1, row, null);
-            Assert.Equal("14-12-2026 19:00:00", row.FindViewById<TextView>(Resource.Id.eventDateText).Text);
-            Assert.Equal("(Mandag)", row.FindViewById<TextView>(Resource.Id.eventDay).Text);
+            Assert.Equal("11-07-2026 00:30:00", row.FindViewById<TextView>(Resource.Id.eventDateText).Text);
+            Assert.Equal("(Lørdag)", row.FindViewById<TextView>(Resource.Id.eventDay).Text);
             Assert.Equal("", row.FindViewById<TextView>(Resource.Id.eventStatus).Text);
             Assert.Equal(2, adapter.GetItemId(1));
         }
