@@ -89,11 +89,11 @@ namespace beldato
                 string tmpUser = AESCryptoHelper.Decrypt(userPasswordEncryptedDTO.User, DataLayer.CryptoSecretPassword());
                 string tmpPassword = AESCryptoHelper.Decrypt(userPasswordEncryptedDTO.Password, DataLayer.CryptoSecretPassword());
 
-                Task<bool> chechDataTask = Task.Factory.StartNew(() =>
+                Task<bool> saveParticipatedTask = Task.Factory.StartNew(() =>
                 {
                     return DataLayer.SaveParticipated(tmpUser, tmpPassword, long.Parse(Id), txtDescriptionParticipated.Text);
                 });
-                if (!await chechDataTask)
+                if (!await saveParticipatedTask)
                 {
                     Toast.MakeText(Context, "Der opstod en fejl...", ToastLength.Short).Show();
                     return;
