@@ -21,7 +21,7 @@ namespace Beldato
         {
             get { return metalEventList; }
             // Replacing the list does not refresh the view by itself.
-            set { metalEventList = (List<beldato.Objects.MobileEvents>)value; }
+            set { metalEventList = value; }
         }
         // constructor
         public EventAdapter(Activity context, List<beldato.Objects.MobileEvents> eventList) 
