@@ -43,8 +43,7 @@ namespace beldato
             {
                 try
                 {
-                    DateTime? eventsTableAltered = JsonConvert.DeserializeObject<DateTime>(DateTimeJSON);
-                    return eventsTableAltered;
+                    return JsonConvert.DeserializeObject<DateTime>(DateTimeJSON);
                 }
                 catch
                 {
