@@ -52,12 +52,13 @@ namespace Realms
         internal Transaction(Realm realm)
         {
             this.realm = realm;
-            Monitor.Enter(realm);
         }
 
         public void Commit() => realm.Save();
 
-        public void Dispose() => Monitor.Exit(realm);
+        public void Dispose()
+        {
+        }
     }
 
     public class Realm
@@ -90,56 +91,46 @@ namespace Realms
 
         public void Add<T>(T obj, bool update = false) where T : RealmObject
         {
-            lock (Check())
+            Check();
+            var table = Table(typeof(T));
+            object key = Key(obj);
+            if (obj.Removed)
             {
-                var table = Table(typeof(T));
-                object key = Key(obj);
-                if (obj.Removed)
-                {
-                    throw new RealmException("The object with primary key " + key + " has been removed");
-                }
-                if (!update && table.ContainsKey(key))
-                {
-                    throw new RealmException("An object with primary key " + key + " already exists");
-                }
-                table[key] = obj;
+                throw new RealmException("The object with primary key " + key + " has been removed");
             }
+            if (!update && table.ContainsKey(key))
+            {
+                throw new RealmException("An object with primary key " + key + " already exists");
+            }
+            table[key] = obj;
         }
 
         public T Find<T>(long? primaryKey) where T : RealmObject
         {
-            lock (Check())
-            {
-                return Table(typeof(T)).TryGetValue(primaryKey, out var obj) ? (T)obj : null;
-            }
+            Check();
+            return Table(typeof(T)).TryGetValue(primaryKey, out var obj) ? (T)obj : null;
         }
 
         public IQueryable<T> All<T>() where T : RealmObject
         {
-            lock (Check())
-            {
-                return Table(typeof(T)).Values.Cast<T>().ToList().AsQueryable();
-            }
+            Check();
+            return Table(typeof(T)).Values.Cast<T>().ToList().AsQueryable();
         }
 
         public void RemoveAll<T>() where T : RealmObject
         {
-            lock (Check())
+            Check();
+            foreach (var obj in Table(typeof(T)).Values.ToList())
             {
-                foreach (var obj in Table(typeof(T)).Values.ToList())
-                {
-                    Remove((RealmObject)obj);
-                }
+                Remove((RealmObject)obj);
             }
         }
 
         public void Remove(RealmObject obj)
         {
-            lock (Check())
-            {
-                obj.Removed = true;
-                Table(obj.GetType()).Remove(Key(obj));
-            }
+            Check();
+            obj.Removed = true;
+            Table(obj.GetType()).Remove(Key(obj));
         }
 
         Realm Check()
@@ -174,15 +165,12 @@ namespace Realms
 
         internal void Save()
         {
-            lock (this)
+            foreach (var table in tables)
             {
-                foreach (var table in tables)
-                {
-                    file[table.Key.FullName] = JArray.FromObject(table.Value.Values);
-                }
-                Directory.CreateDirectory(Path.GetDirectoryName(path));
-                File.WriteAllText(path, file.ToString(Formatting.None));
+                file[table.Key.FullName] = JArray.FromObject(table.Value.Values);
             }
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, file.ToString(Formatting.None));
         }
     }
 }
